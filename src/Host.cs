@@ -6,7 +6,6 @@ using System.Drawing;
 using System.IO;
 using System.IO.Compression;
 using System.Reflection;
-using System.Resources;
 using System.Windows.Forms;
 
 static class Entry {
